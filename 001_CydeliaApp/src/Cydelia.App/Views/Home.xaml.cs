@@ -1,8 +1,3 @@
-using Plugin.LatestVersion;
-using Cydelia.App.Model;
-using Cydelia.Utils.Devices;
-using Cydelia.Utils.Services;
-using Cydelia.Utils.Services.Exceptions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

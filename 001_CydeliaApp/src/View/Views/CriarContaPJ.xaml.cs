@@ -82,9 +82,16 @@ namespace Cydelia.App.Views
                         }
 
                         LoadingText = "Anexando informações...";
-                        await AppCenter.GetInstallIdAsync();
+                        var installId = await AppCenter.GetInstallIdAsync();
 
-                        var cliente = new Cliente();
+                        var cliente = new Cliente()
+                        {
+                            TipoEmpresa = pickerTipoEmpresa.GetEnumValue<TipoEmpresa>(),
+                            PorteEmpresa = pickerPorteEmpresa.GetEnumValue<PorteEmpresa>(),
+                            Cnpj = textCNPJ.Text,
+                            Cep = textCEP.Text,
+                            DispositivoId = installId?.ToString()
+                        };
 
                         LoadingText = "Enviando informações...";
                         var response_informacoes_iniciais = await HttpAdapter.PostAsync<Jarvis.Utils.JsonResponse>("https://api.cadastro.example/", "cliente/enviar_informacoes_iniciais_pj/", cliente);
@@ -120,7 +127,18 @@ namespace Cydelia.App.Views
                         }
 
                         LoadingText = "Anexando informações...";
-                        var cliente_informacoes_detalhadas = new Cliente();
+                        var cliente_informacoes_detalhadas = new Cliente()
+                        {
+                            Id = Settings.ContaCliente.ClienteId,
+                            RazaoSocial = textRazaoSocial.Text,
+                            NomeFantasia = textNomeFantasia.Text,
+                            RamoAtividade = pickerRamoAtividade.GetEnumValue<RamoAtividade>(),
+                            DescricaoAtividade = textDescricaoAtividade.Text,
+                            Telefone = textTelefone.Text,
+                            NomeSocio = textNomeSocio.Text,
+                            Celular = textCelular.Text,
+                            Email = textEmail.Text
+                        };
 
                         LoadingText = "Enviando informações...";
                         var response_informacoes_detalhadas = await HttpAdapter.PostAsync<Jarvis.Utils.JsonResponse>("https://api.cadastro.example/", "cliente/enviar_informacoes_detalhadas_pj/", cliente_informacoes_detalhadas);

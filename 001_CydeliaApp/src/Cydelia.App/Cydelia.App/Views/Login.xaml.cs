@@ -63,5 +63,15 @@ namespace Cydelia.App.Views
         {
             await Navigation.PushAsync(new FazerSimulacao());
         }
+
+        async void ButtonCriarConta_Clicked(object sender, System.EventArgs e)
+        {
+            await Navigation.PushAsync(new CriarConta());
+        }
+
+        async void ButtonSimularEmprestimo_Clicked(object sender, System.EventArgs e)
+        {
+            await Navigation.PushAsync(new SimularEmprestimo());
+        }
     }
 }

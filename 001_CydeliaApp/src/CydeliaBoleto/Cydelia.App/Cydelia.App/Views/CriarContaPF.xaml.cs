@@ -277,7 +277,7 @@ namespace Cydelia.App.Views
                             DataNascimento = textDataNascimento.Text.ToDate().Value,
                             Celular = textCelular.Text,
                             Email = textEmail.Text,
-                            Senha = Encrypt.ToSHA1Encode(textSenha.Text),
+                            Senha = Encrypt.ToSHA1Encode(textSenha.Text.TrimToLower()),
                             Valor = textValor.Text,
                             QntParcelas = qnt_parcelas,
                             ValorParcela = valor_parcela,
@@ -317,7 +317,7 @@ namespace Cydelia.App.Views
         // Pegando click do botão Contrato.
         private async void ButtonContrato_Clicked(object sender, EventArgs e)
         {
-            await Navigation.PushAsync(new Contrato(Utils.TipoCliente.PF));
+            await Navigation.PushAsync(new Contrato(TipoCliente.PF));
         }
 
         // Pegando click no botão para cancelar.
