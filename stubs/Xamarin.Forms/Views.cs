@@ -98,30 +98,12 @@ namespace Xamarin.Forms
         protected internal override void Set(double value) => Value = value;
     }
 
-    public class Stepper : View
+    // The stand-in's stepper is a slider that also has an increment.
+    public class Stepper : Slider
     {
-        double value;
-
-        public event EventHandler<ValueChangedEventArgs> ValueChanged;
-
-        public double Minimum { get; set; }
-        public double Maximum { get; set; } = 100;
         public double Increment { get; set; } = 1;
 
-        public double Value
-        {
-            get => value;
-            set
-            {
-                var old = this.value;
-                if (SetProperty(ref this.value, Math.Min(Maximum, Math.Max(Minimum, value))))
-                    ValueChanged?.Invoke(this, new ValueChangedEventArgs(old, this.value));
-            }
-        }
-
         protected internal override string Show() => $"[ - ] {Value} [ + ]  (de {Increment} em {Increment}, até {Maximum})";
-        protected internal override bool Acts => true;
-        protected internal override void Set(double value) => Value = value;
     }
 
     public class WebView : View

@@ -42,10 +42,7 @@ namespace Cydelia.Tests
             Phone.Tap("OK");
             Phone.Tap("CRIAR CONTA");
             Phone.Tap("SOLICITE AQUI");
-            Preencher(("textNome", "joão da silva"), ("textCPF", Cpf), ("textDataNascimento", "10/05/1990"),
-                ("textCelular", Celular), ("textEmail", "joao@exemplo.com"), ("textSenha", "Segredo1"));
-            Phone.Tap("checkTermos");
-            Phone.Tap("AVANÇAR");
+            InformacoesPessoais();
             Assert.Equal("Este CPF já está cadastrado.", Phone.Alerts.Last());
             Assert.Contains("MINHAS INFORMAÇÕES", Tela);
         }
@@ -58,10 +55,7 @@ namespace Cydelia.Tests
             Preencher(("textValor", "600"), ("textParcelas", "3"));
             Phone.Tap("SIMULAR");
             Phone.Tap("CONTRATAR");
-            Preencher(("textNome", "joão da silva"), ("textCPF", Cpf), ("textDataNascimento", "10/05/1990"),
-                ("textCelular", Celular), ("textEmail", "joao@exemplo.com"), ("textSenha", "Segredo1"));
-            Phone.Tap("checkTermos");
-            Phone.Tap("AVANÇAR");
+            InformacoesPessoais();
             Preencher(("textValor", "600"), ("textParcelas", "3"));
             Phone.Tap("SIMULAR");
             Phone.Tap("AVANÇAR");

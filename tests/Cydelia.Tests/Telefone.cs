@@ -80,10 +80,7 @@ namespace Cydelia.Tests
         {
             Phone.Tap("CRIAR CONTA");
             Phone.Tap("SOLICITE AQUI");
-            Preencher(("textNome", "joão da silva"), ("textCPF", Cpf), ("textDataNascimento", "10/05/1990"),
-                ("textCelular", Celular), ("textEmail", "joao@exemplo.com"), ("textSenha", senha));
-            Phone.Tap("checkTermos");
-            Phone.Tap("AVANÇAR");
+            InformacoesPessoais(senha);
             Preencher(("textValor", valor), ("textParcelas", parcelas));
             Phone.Tap("SIMULAR");
             Phone.Tap("AVANÇAR");
@@ -91,6 +88,14 @@ namespace Cydelia.Tests
             Preencher(("textDescricao", "Conta de luz"), ("textCodigo", Enviado()));
             Phone.Tap("AVANÇAR");
             Assert.Contains("Parabéns!", Tela);
+        }
+
+        protected static void InformacoesPessoais(string senha = "Segredo1")
+        {
+            Preencher(("textNome", "joão da silva"), ("textCPF", Cpf), ("textDataNascimento", "10/05/1990"),
+                ("textCelular", Celular), ("textEmail", "joao@exemplo.com"), ("textSenha", senha));
+            Phone.Tap("checkTermos");
+            Phone.Tap("AVANÇAR");
         }
 
         protected static void Entrar(string senha = "Segredo1")
