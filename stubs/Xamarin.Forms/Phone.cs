@@ -212,7 +212,7 @@ namespace Xamarin.Forms
 
         static List<(VisualElement Elemento, string Texto, int Numero)> Linhas()
         {
-            var linhas = new List<(VisualElement, string, int)>();
+            var linhas = new List<(VisualElement Elemento, string Texto, int Numero)>();
             var numero = 0;
             void Walk(Element e)
             {
@@ -223,7 +223,17 @@ namespace Xamarin.Forms
                 if (e is VisualElement visual && visual.Show() is string texto)
                     linhas.Add((visual, texto, visual.Acts ? ++numero : 0));
                 foreach (var child in e.LogicalChildren)
+                {
+                    // Labels side by side in a grid row read as one line.
+                    var antes = linhas.Count;
                     Walk(child);
+                    if (e is Grid && linhas.Count == antes + 1 && antes > 0 && child is Label && linhas[antes - 1].Elemento is Label anterior
+                        && anterior.Parent == e && Grid.Row(anterior) == Grid.Row((Label)child))
+                    {
+                        linhas[antes - 1] = (anterior, linhas[antes - 1].Texto + " " + linhas[antes].Texto, 0);
+                        linhas.RemoveAt(antes);
+                    }
+                }
             }
             var page = Page;
             if (page != null)

@@ -55,9 +55,11 @@ namespace Xamarin.Forms
 
         static int Get(Element element, string name) => element.Attached.TryGetValue(name, out var value) ? (int)value : 0;
 
+        internal static int Row(Element element) => Get(element, "Grid.Row");
+
         // The phone reads a grid row by row.
         protected internal override IEnumerable<Element> LogicalChildren =>
-            Children.OrderBy(c => Get(c, "Grid.Row")).ThenBy(c => Get(c, "Grid.Column")).ToList();
+            Children.OrderBy(Row).ThenBy(c => Get(c, "Grid.Column")).ToList();
     }
 
     public class RowDefinition
