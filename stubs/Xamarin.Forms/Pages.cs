@@ -276,8 +276,11 @@ namespace Xamarin.Forms
                 if (callback())
                     timer.Change(interval, Timeout.InfiniteTimeSpan);
                 else
+                {
                     lock (timers)
                         timers.Remove(timer);
+                    timer.Dispose();
+                }
             }), null, Timeout.InfiniteTimeSpan, Timeout.InfiniteTimeSpan);
             lock (timers)
                 timers.Add(timer);

@@ -350,10 +350,17 @@ namespace Xamarin.Forms
 
             public override void Post(SendOrPostCallback d, object state)
             {
-                if (fila.IsAddingCompleted)
-                    return;
                 Interlocked.Increment(ref pendentes);
-                fila.Add((d, state));
+                if (!fila.IsAddingCompleted)
+                    try
+                    {
+                        fila.Add((d, state));
+                        return;
+                    }
+                    catch (InvalidOperationException)
+                    {
+                    }
+                Interlocked.Decrement(ref pendentes);
             }
 
             public override void OperationStarted() => Interlocked.Increment(ref operacoes);

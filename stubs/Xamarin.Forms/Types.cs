@@ -90,7 +90,6 @@ namespace Xamarin.Forms
 
         public double Value { get; }
         public bool IsStar { get; }
-        public bool IsAuto => Value < 0;
 
         internal static GridLength Parse(string text) =>
             text == "Auto" ? new GridLength(-1, false)
