@@ -1,11 +1,10 @@
 using Jarvis.Components.Xamarin.Forms.Pages;
 using Jarvis.Connections.Http;
 using Jarvis.Utils;
+using Cydelia.App.Utils;
+using Cydelia.Utils.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using UtilsExtensions = Jarvis.Utils;
-using UtilsSettings = Cydelia.App.Utils.Settings;
-using UtilsViewModels = Cydelia.Utils.ViewModels;
 
 namespace Cydelia.App.Views
 {
@@ -23,11 +22,11 @@ namespace Cydelia.App.Views
             if (!textNovaSenha.IsValid) return;
             if (!textConfirmarSenha.IsValid) return;
             await ShowLoading();
-            var request = new UtilsViewModels.AlterarSenhaViewModel
+            var request = new AlterarSenhaViewModel
             {
-                Id = UtilsSettings.Cliente.Id,
-                SenhaAntiga = UtilsExtensions.Encrypt.ToSHA1Encode(textSenhaAntiga.Text.TrimToLower()),
-                NovaSenha = UtilsExtensions.Encrypt.ToSHA1Encode(textNovaSenha.Text.TrimToLower())
+                Id = Settings.Cliente.Id,
+                SenhaAntiga = Encrypt.ToSHA1Encode(textSenhaAntiga.Text.TrimToLower()),
+                NovaSenha = Encrypt.ToSHA1Encode(textNovaSenha.Text.TrimToLower())
             };
             var response = await HttpAdapter.PostAsync<Jarvis.Utils.JsonResponse>("https://api.payments.example/", "auth/alterar_senha/", request);
             await HideLoading();
