@@ -123,7 +123,7 @@ namespace Cydelia.App.Views
             }
 
             // Verificando se o campo parcela é válido.
-            if (!Int32.TryParse((textParcelas.Text), out int parcelas))
+            if (!Int32.TryParse(textParcelas.Text, out int parcelas))
             {
                 textParcelas.AlertText = "Informe uma parcela válida";
                 textParcelas.AlertIsVisible = true;

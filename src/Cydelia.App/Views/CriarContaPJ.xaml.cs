@@ -351,7 +351,7 @@ namespace Cydelia.App.Views
                 }
                 else
                 {
-                    this.buttonGerarCodigo.Text = $"ENVIAR NOVAMENTE";
+                    this.buttonGerarCodigo.Text = "ENVIAR NOVAMENTE";
                     this.buttonGerarCodigo.IsEnabled = true;
 
                     return false;

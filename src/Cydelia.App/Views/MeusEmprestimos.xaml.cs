@@ -34,7 +34,7 @@ namespace Cydelia.App.Views
         {
             list.IsRefreshing = true;
 
-            var response = await HttpAdapter.GetAsync<JsonResponse>("https://api.contas-service.example/", $"conta/buscar_contas/" + $"?cliente_id={Settings.Cliente.Id}");
+            var response = await HttpAdapter.GetAsync<JsonResponse>("https://api.contas-service.example/", "conta/buscar_contas/" + $"?cliente_id={Settings.Cliente.Id}");
 
             if (response == null)
             {
@@ -89,7 +89,7 @@ namespace Cydelia.App.Views
                     {
                         list.IsRefreshing = true;
 
-                        var jsonResponse = await HttpAdapter.GetAsync<JsonResponse>("https://api.contas-service.example/", $"conta/deletar_conta/" + $"?conta_id={conta.Id}&cliente_id={Settings.Cliente.Id}");
+                        var jsonResponse = await HttpAdapter.GetAsync<JsonResponse>("https://api.contas-service.example/", "conta/deletar_conta/" + $"?conta_id={conta.Id}&cliente_id={Settings.Cliente.Id}");
                         if (jsonResponse == null)
                         {
                             await DisplayAlert(null, "Não foi possível se conectar ao servidor. Por favor, tente novamente.", "OK");
@@ -156,7 +156,7 @@ namespace Cydelia.App.Views
                         ContaId = conta.Id,
                         CartaoId = conta.CartaoId
                     };
-                    var jsonResponse = await HttpAdapter.PostAsync<JsonResponse>("https://api.contas-service.example/", $"conta/confirmar_pagamento/", model);
+                    var jsonResponse = await HttpAdapter.PostAsync<JsonResponse>("https://api.contas-service.example/", "conta/confirmar_pagamento/", model);
                     if (jsonResponse == null)
                     {
                         await DisplayAlert(null, "Não foi possível se conectar ao servidor. Por favor, tente novamente.", "OK");

@@ -54,7 +54,7 @@ namespace Cydelia.App.Views
             {
                 var viewModel = response.Deserialize<Cydelia.Utils.ViewModels.EnviarPagamentoViewModel>();
                 textValorPagar.Text = $"Valor a pagar: {viewModel.ValorPagar.ToCash()}";
-                textValorPagoMomento.Text = $"Valor pago até o momento: {(viewModel.ValorPagoMomento).ToCash()}";
+                textValorPagoMomento.Text = $"Valor pago até o momento: {viewModel.ValorPagoMomento.ToCash()}";
 
                 textValorFaltaPagar.Text = $"Valor que falta pagar: {(viewModel.ValorPagar - viewModel.ValorPagoMomento).ToCash()}";
                 radioCartao.ItemsSource = viewModel.Cartoes;

@@ -28,9 +28,9 @@ namespace Cydelia.App.Views
                 foreach (var item in gridTipo.Children)
                 {
                     if (item is Jarvis.Components.Xamarin.Forms.Views.MaterialButton b)
-                        b.BackgroundColor = Xamarin.Forms.Color.FromHex("#15B897");
+                        b.BackgroundColor = Color.FromHex("#15B897");
                 }
-                button.BackgroundColor = Xamarin.Forms.Color.FromHex("#28324E");
+                button.BackgroundColor = Color.FromHex("#28324E");
 
                 tipo_cliente = (TipoCliente)int.Parse(button.CommandParameter.ToString());
                 switch (tipo_cliente)
@@ -77,9 +77,9 @@ namespace Cydelia.App.Views
                 foreach (var item in gridParcelas.Children)
                 {
                     if (item is Jarvis.Components.Xamarin.Forms.Views.MaterialButton b)
-                        b.BackgroundColor = Xamarin.Forms.Color.FromHex("#15B897");
+                        b.BackgroundColor = Color.FromHex("#15B897");
                 }
-                button.BackgroundColor = Xamarin.Forms.Color.FromHex("#28324E");
+                button.BackgroundColor = Color.FromHex("#28324E");
 
                 qnt_parcela = int.Parse(button.CommandParameter.ToString());
 
@@ -105,7 +105,7 @@ namespace Cydelia.App.Views
             var valor_parcela = valor_emprestimo / qnt_parcela;
 
             labelQntParcela.Text = $"0{qnt_parcela} parcela(s)";
-            labelValorParcela.Text = $"{valor_parcela.ToCash(0)}";
+            labelValorParcela.Text = valor_parcela.ToCash(0);
         }
     }
 }
