@@ -6,11 +6,11 @@ using Xunit;
 
 namespace Cydelia.Tests
 {
-    // Um teste por job (../shared/DESIGN.md), pelas páginas reais contra o servidor substituto.
+    // Um teste por jornada, pelas páginas reais contra o servidor substituto.
     public class JornadasTests : Telefone
     {
         [Fact]
-        public void J01_Primeira_vez_mostra_a_apresentacao_e_depois_abre_o_login()
+        public void Primeira_vez_mostra_a_apresentacao_e_depois_abre_o_login()
         {
             Abrir(apresentacaoExibida: false);
             Assert.IsType<Apresentacao>(Phone.Page);
@@ -26,7 +26,7 @@ namespace Cydelia.Tests
         }
 
         [Fact]
-        public void J02_Login_leva_a_home_e_recusa_senha_errada_e_cpf_invalido()
+        public void Login_leva_a_home_e_recusa_senha_errada_e_cpf_invalido()
         {
             Abrir();
             CadastrarPf();
@@ -47,7 +47,7 @@ namespace Cydelia.Tests
         }
 
         [Fact]
-        public void J03_Recuperar_senha_envia_uma_senha_nova_que_entra()
+        public void Recuperar_senha_envia_uma_senha_nova_que_entra()
         {
             Abrir();
             CadastrarPf();
@@ -69,7 +69,7 @@ namespace Cydelia.Tests
         }
 
         [Fact]
-        public void J04_Fazer_simulacao_mostra_a_oferta_e_contratar_abre_o_cadastro()
+        public void Fazer_simulacao_mostra_a_oferta_e_contratar_abre_o_cadastro()
         {
             Abrir();
             Phone.Tap("FAZER SIMULAÇÃO");
@@ -90,7 +90,7 @@ namespace Cydelia.Tests
         }
 
         [Fact]
-        public void J05_Criar_conta_PF_ate_parabens_e_entrar_com_a_senha_escolhida()
+        public void Criar_conta_PF_ate_parabens_e_entrar_com_a_senha_escolhida()
         {
             Abrir();
             Phone.Tap("CRIAR CONTA");
@@ -117,7 +117,7 @@ namespace Cydelia.Tests
         }
 
         [Fact]
-        public void J06_Criar_conta_abre_o_formulario_de_pessoa_ou_de_empresa()
+        public void Criar_conta_abre_o_formulario_de_pessoa_ou_de_empresa()
         {
             Abrir();
             Phone.Tap("CRIAR CONTA");
@@ -132,7 +132,7 @@ namespace Cydelia.Tests
         }
 
         [Fact]
-        public void J07_Simular_emprestimo_divide_o_valor_e_contratar_abre_o_formulario()
+        public void Simular_emprestimo_divide_o_valor_e_contratar_abre_o_formulario()
         {
             Abrir();
             Phone.Tap("SIMULAR EMPRÉSTIMO");
@@ -152,7 +152,7 @@ namespace Cydelia.Tests
         }
 
         [Fact]
-        public void J08_Criar_conta_PJ_ate_cadastro_concluido()
+        public void Criar_conta_PJ_ate_cadastro_concluido()
         {
             Abrir();
             Phone.Tap("CRIAR CONTA");
@@ -194,7 +194,7 @@ namespace Cydelia.Tests
         }
 
         [Fact]
-        public void J09_Minhas_contas_lista_abre_e_deleta_a_conta()
+        public void Minhas_contas_lista_abre_e_deleta_a_conta()
         {
             Cliente();
             Assert.Contains("Aguardando documentos", Tela);
@@ -211,7 +211,7 @@ namespace Cydelia.Tests
         }
 
         [Fact]
-        public void J10_Pagar_outra_conta_acrescenta_uma_conta_na_lista()
+        public void Pagar_outra_conta_acrescenta_uma_conta_na_lista()
         {
             Cliente();
             Phone.Tap("PAGAR OUTRA CONTA");
@@ -229,7 +229,7 @@ namespace Cydelia.Tests
         }
 
         [Fact]
-        public void J11_Enviar_documentos_com_fotos_e_dois_cartoes()
+        public void Enviar_documentos_com_fotos_e_dois_cartoes()
         {
             Cliente();
             Phone.Tap("ENVIAR DOCUMENTOS");
@@ -255,7 +255,7 @@ namespace Cydelia.Tests
         }
 
         [Fact]
-        public void J12_Realizar_pagamento_com_dois_cartoes_Elo_paga_a_conta()
+        public void Realizar_pagamento_com_dois_cartoes_Elo_paga_a_conta()
         {
             Cliente();
             EnviarDocumentos("7013", "7013");
@@ -279,7 +279,7 @@ namespace Cydelia.Tests
         }
 
         [Fact]
-        public void J13_Pagamento_Visa_autenticado_e_confirmado_gera_o_comprovante()
+        public void Pagamento_Visa_autenticado_e_confirmado_gera_o_comprovante()
         {
             Cliente();
             EnviarDocumentos("1111");
@@ -302,7 +302,7 @@ namespace Cydelia.Tests
         }
 
         [Fact]
-        public void J14_Meu_perfil_mostra_o_cliente_e_altera_a_senha()
+        public void Meu_perfil_mostra_o_cliente_e_altera_a_senha()
         {
             Cliente();
             Phone.Tab("Meu perfil");

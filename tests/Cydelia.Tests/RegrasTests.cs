@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Cydelia.Tests
 {
-    // As regras em que os jobs se apoiam: máscaras e validação dos campos, regras de documentos, de status e de pagamento.
+    // As regras em que as jornadas se apoiam: máscaras e validação dos campos, regras de documentos, de status e de pagamento.
     public class RegrasTests : Telefone
     {
         [Fact]
